@@ -310,6 +310,17 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
 		}
 
 		/// <summary>
+		/// Logs solely the stacktrace of the current thread.
+		/// </summary>
+		/// <param name="originator">A message originator identification (e.g UID).</param>
+		/// <param name="eventId">A distinct number providing a unique identification for the message, preferably not reused altogether.</param>
+		/// <param name="description">The message to log with the stacktrace.</param>
+		public static void StackTrace(int originator, int eventId, string description)
+		{
+			BufferedLog.Log(originator, eventId, description, null, BufferedLog.StackTrace);
+		}
+
+		/// <summary>
 		/// Exercises the logging path against the DEFAULT broker. It is fed fatal errors without an
 		/// exception, with a caught exception, with an unthrown exception, with a wrapped exception
 		/// and with a three-level chain of inner exceptions.
