@@ -260,8 +260,8 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base.Native
                 // wipes and frees it.
                 password = Marshal.SecureStringToBSTR(pwd);
 
-                // The return value is not checked before IsTokenSplit runs, so a failed logon
-                // still triggers a token query on a zero handle.
+                // The token is queried only after a successful logon, so a failed logon keeps
+                // LogonUser's error code for the message below.
                 bool success = LogonUser(
                     userName,
                     domain,
@@ -272,7 +272,7 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base.Native
                     );
 
                 //Check to see whether its a split token.
-                if (IsTokenSplit(token))
+                if (success && IsTokenSplit(token))
                 {
                     // Release the first token before logging on again.
                     CloseHandle(token);
