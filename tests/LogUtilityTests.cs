@@ -118,4 +118,17 @@ public class LogUtilityTests
 		Assert.Contains(" Exception: System.Exception inner", descriptions[3]);
 	}
 
+	[Fact]
+	public void MainSendsSixFatalErrorsWithStacksAndChains()
+	{
+		var sink = Capture(false, LogUtility.Main);
+
+		Assert.Equal(new[] { "1", "2", "3", "4", "5", "6" }, sink.Messages.Select(m => m.Split('|')[2]));
+		Assert.All(sink.Messages, m => Assert.StartsWith("FatalError|71306|", m));
+		Assert.All(sink.Messages, m => Assert.Contains(" Thread: ", m));
+		Assert.Contains(" Exception: Zentevik.EvvaVex.Public.Exceptions.FailException Test catched Exception", sink.Messages[1]);
+		Assert.Contains(" Exception: Zentevik.EvvaVex.Public.Exceptions.FailException Test Inner Exception", sink.Messages[3]);
+		Assert.Contains("FailException Test Multilevel Inner Exception 2", sink.Messages[5]);
+		Assert.Contains("FailException Test Multilevel Inner Exception" + System.Environment.NewLine, sink.Messages[5]);
+	}
 }
