@@ -5,7 +5,6 @@ namespace Zentevik.EvvaVex.Public.Exceptions
 	/// <summary>
 	/// Thrown when an operation of the platform fails; its message may be shown to the client.
 	/// </summary>
-	[Serializable]
 	public class FailException : Exception
 	{
 		public FailException(string message)
