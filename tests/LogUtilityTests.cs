@@ -11,8 +11,6 @@ using Zentevik.EvvaVex.Public.Utilities.Base;
 /// </summary>
 public class LogUtilityTests
 {
-	private static readonly string Thread = System.Threading.Thread.CurrentThread.Name + "@10.1.1.2";
-
 	/// <summary>
 	/// Logs through a new sink with the Stacktrace switch as given, and returns what it received.
 	/// </summary>
@@ -35,6 +33,7 @@ public class LogUtilityTests
 	[Fact]
 	public void MessagesWaitForASinkThenReachEveryAddedSinkAtTheirLevel()
 	{
+		string thread = Thread.CurrentThread.Name + "@10.1.1.2";
 		LogUtility.Stacktrace = false;
 		LogUtility.Info(1, 99, "buffered");
 
@@ -63,12 +62,12 @@ public class LogUtilityTests
 			LogUtility.RemoveLogRepository(second);
 		}
 
-		Assert.Equal("Info|1|99|" + Thread + "|buffered", first.Messages[0]);
+		Assert.Equal("Info|1|99|" + thread + "|buffered", first.Messages[0]);
 		string[] expected = { "Info", "InfoAlways", "FatalError", "NonRecoverableError", "UserRecoverableError", "Warning",
 			"Success", "Cancelled", "Failed", "TestSuccess", "TestError", "Statistics", "Info" };
 		Assert.Equal(expected, first.Messages.Skip(1).Select(m => m.Split('|')[0]));
 		Assert.Equal(first.Messages.Skip(1), second.Messages.Take(13));
-		Assert.Equal("Info|3|1|" + Thread + "|after removal", second.Messages.Last());
+		Assert.Equal("Info|3|1|" + thread + "|after removal", second.Messages.Last());
 		Assert.Equal(14, first.Messages.Count);
 
 		// Without the switch only NonRecoverableError and StackTrace carry the thread's stack.
