@@ -36,12 +36,12 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
         /// <param name="threadName">Thread name to be used</param>
         public override void Start(string threadName)
         {
-            // Dispatcher.CurrentDispatcher makes the calling thread the UI thread, so Start must
-            // be called on the thread that is meant to own the UI.
+            // Dispatcher.FromThread finds only a WPF dispatcher that the calling thread already
+            // owns, so Start must be called on the thread that owns the UI.
             try
             {
                 // if a presentation assembly has been loaded, try to call the real dispatcher.
-                this.realDispatcher = Dispatcher.CurrentDispatcher;
+                this.realDispatcher = Dispatcher.FromThread(System.Threading.Thread.CurrentThread);
 
                 // if the dispatcher is null, the UI might be run without WPF.
                 if (null == realDispatcher)

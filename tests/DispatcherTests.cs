@@ -53,6 +53,8 @@ public class DispatcherTests
 	[Fact]
 	public void PresentationLayerDispatcherBelongsToTheCallingThread()
 	{
+		// The calling thread owns a WPF dispatcher, as a WPF program's UI thread does.
+		Assert.NotNull(System.Windows.Threading.Dispatcher.CurrentDispatcher);
 		var dispatcher = DispatcherFactory.GetDispatcher(DispatcherFactory.PresentationLayerDispatcher);
 		Assert.True(dispatcher.CheckAccess());
 
@@ -61,5 +63,27 @@ public class DispatcherTests
 		other.Start();
 		other.Join();
 		Assert.False(elsewhere);
+	}
+
+	[Fact]
+	public void PresentationLayerDispatcherRunsActionsOnItsOwnThreadWhereNoWpfDispatcherExists()
+	{
+		// A new application domain gets its own dispatcher factory, on a thread without a WPF dispatcher.
+		var domain = AppDomain.CreateDomain("WithoutWpf", null, AppDomain.CurrentDomain.SetupInformation);
+		domain.DoCallBack(QueueOnThePresentationLayerDispatcher);
+		Assert.Equal("UI helper thread", domain.GetData("ranOn"));
+	}
+
+	private static void QueueOnThePresentationLayerDispatcher()
+	{
+		var ran = new ManualResetEvent(false);
+		string ranOn = null;
+		DispatcherFactory.GetDispatcher(DispatcherFactory.PresentationLayerDispatcher).AsyncInvoke(() =>
+		{
+			ranOn = Thread.CurrentThread.Name;
+			ran.Set();
+		});
+		ran.WaitOne(5000);
+		AppDomain.CurrentDomain.SetData("ranOn", ranOn);
 	}
 }
