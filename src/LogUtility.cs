@@ -416,7 +416,7 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
 		/// </summary>
 		public static void AddLogRepository(ILogging logRepository)
 		{
-			BufferedLog.AddLogRepository(logRepository);
+			BufferedLog.LogRepository = logRepository;
 		}
 
 		/// <summary>

@@ -73,6 +73,13 @@ public class LogUtilityTests
 		// Without the switch only NonRecoverableError and StackTrace carry the thread's stack.
 		var withStack = first.Messages.Where(m => m.Contains(" Thread: ")).Select(m => m.Split('|')[2]);
 		Assert.Equal(new[] { "3", "12" }, withStack);
+
+		// A first sink added through AddLogRepository gets the waiting messages too.
+		LogUtility.Info(4, 1, "waited");
+		var third = new RecordingSink();
+		LogUtility.AddLogRepository(third);
+		LogUtility.RemoveLogRepository(third);
+		Assert.Equal("Info|4|1|" + thread + "|waited", third.Messages.Single());
 	}
 
 	[Fact]
