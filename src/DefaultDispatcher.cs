@@ -91,6 +91,7 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
 				// Blocks until the action has finished, whether or not it threw, because finally
 				// always sets the event.
 				mre.WaitOne();
+				mre.Close();
 				if (exception != null)
 				{
 					throw exception;
