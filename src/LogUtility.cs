@@ -458,8 +458,8 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
 		private Exception exception;
 
 		/// <summary>
-		/// Synchronized wrapper, so threads that log before any sink is attached can enqueue at the
-		/// same time.
+		/// Synchronized wrapper, so a drain can dequeue while threads that log before any sink is
+		/// attached enqueue.
 		/// </summary>
 		private static System.Collections.Queue queue = System.Collections.Queue.Synchronized(new System.Collections.Queue(100));
 		private static System.Collections.ArrayList usedLogRepositories = new System.Collections.ArrayList();
@@ -558,11 +558,11 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
 		{
 			BufferedLog message = new BufferedLog(originator, eventId, description, exception, logType);
 
-			// This flag is read outside the lock. A message logged while the last sink is being
-			// removed may therefore go to an empty list and be dropped rather than queued.
-			if (hasLogRepositories)
+			// The flag is read under the lock that adding and removing sinks take, so a message is
+			// never queued after the drain that follows the first sink, nor sent to an empty list.
+			lock (syncLocForLogRepositories)
 			{
-				lock (syncLocForLogRepositories)
+				if (hasLogRepositories)
 				{
 					// Every sink is called while the lock is held, so a sink that logs back into
 					// this class from another thread would block until this call finishes.
@@ -571,10 +571,10 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
 						ActuallyLog(logg, message);
 					}
 				}
-			}
-			else
-			{
-				queue.Enqueue(message);
+				else
+				{
+					queue.Enqueue(message);
+				}
 			}
 		}
 
