@@ -20,7 +20,7 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
         /// Stays null only if the static constructor could not find the method at all; Init then
         /// does nothing.
         /// </summary>
-        private static MethodInfo setEvironmentMethodInfo = null;
+        private static MethodInfo setEnvironmentMethodInfo = null;
 
         #endregion attributes
 
@@ -34,13 +34,12 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
             // utilities assembly is loaded.
             try
             {
-                string assemblyName = System.Reflection.Assembly.GetExecutingAssembly().FullName;
+                string assemblyName = Assembly.GetExecutingAssembly().FullName;
                 int iIndex = assemblyName.IndexOf(',');
-                string systemAssemblyName;
-                systemAssemblyName = "Zentevik.EvvaVex.Private.Base.Utilities" + assemblyName.Substring(iIndex);
-                Assembly publicAssm = Assembly.Load(systemAssemblyName);
-                Type platformType = publicAssm.GetType("Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities.PlatformUtil");
-                setEvironmentMethodInfo = platformType.GetMethod("SetEnvironmentString", BindingFlags.Public | BindingFlags.Static);
+                string privateAssemblyName = "Zentevik.EvvaVex.Private.Base.Utilities" + assemblyName.Substring(iIndex);
+                Assembly privateAssembly = Assembly.Load(privateAssemblyName);
+                Type platformType = privateAssembly.GetType("Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities.PlatformUtil");
+                setEnvironmentMethodInfo = platformType.GetMethod("SetEnvironmentString", BindingFlags.Public | BindingFlags.Static);
             }
             catch(Exception)
             {
@@ -48,7 +47,7 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
                 // found, GetType returns null, the next line throws, and the type initializer
                 // fails.
                 Type platformType = Type.GetType("Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities.PlatformUtil");
-                setEvironmentMethodInfo = platformType.GetMethod("SetEnvironmentString");
+                setEnvironmentMethodInfo = platformType.GetMethod("SetEnvironmentString");
             }
         }
 
@@ -62,15 +61,15 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
         public static void Init()
         {
             // should be called from platform.service.client e.g. platform.main console application startup
-            if (setEvironmentMethodInfo != null)
+            if (setEnvironmentMethodInfo != null)
             {
                 // The values are compile-time constants, so they describe the build of this
                 // assembly, not of the assembly that calls Init.
-                setEvironmentMethodInfo.Invoke(null, new object[] { "EVVAVEX_PRODUCTVERSION", ProjectConstants.AutoVersion });
-                setEvironmentMethodInfo.Invoke(null, new object[] { "EVVAVEX_TITLE", ProjectConstants.Title });
-                setEvironmentMethodInfo.Invoke(null, new object[] { "EVVAVEX_VERSION", ProjectConstants.Version });
-                setEvironmentMethodInfo.Invoke(null, new object[] { "EVVAVEX_BUILDDATETIME", ProjectConstants.BuildDateTime });
-                setEvironmentMethodInfo.Invoke(null, new object[] { "EVVAVEX_BUILDDIRECTORY", ProjectConstants.DeliveryBinDirectory });
+                setEnvironmentMethodInfo.Invoke(null, new object[] { "EVVAVEX_PRODUCTVERSION", ProjectConstants.AutoVersion });
+                setEnvironmentMethodInfo.Invoke(null, new object[] { "EVVAVEX_TITLE", ProjectConstants.Title });
+                setEnvironmentMethodInfo.Invoke(null, new object[] { "EVVAVEX_VERSION", ProjectConstants.Version });
+                setEnvironmentMethodInfo.Invoke(null, new object[] { "EVVAVEX_BUILDDATETIME", ProjectConstants.BuildDateTime });
+                setEnvironmentMethodInfo.Invoke(null, new object[] { "EVVAVEX_BUILDDIRECTORY", ProjectConstants.DeliveryBinDirectory });
             }
         }
 
