@@ -83,7 +83,7 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base.Native
 		/// </summary>
 		public double ElapsedSec
 		{
-			get { return (double)elapsed / (double)highperfCountFrequency; }
+			get { return (double)elapsed / highperfCountFrequency; }
 		}
 
 		/// <summary>

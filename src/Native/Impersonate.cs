@@ -462,7 +462,7 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base.Native
                     var systemConstantsType = utilitiesAssembly.GetType("Zentevik.EvvaVex.Private.Base.Utilities.SystemConstants");
                     PropertyInfo pi = systemConstantsType.GetProperty("TestMode");
                     var result = (bool)pi.GetValue(null, null);
-                    isInTestMode = (result == true) ? 1 : 0;
+                    isInTestMode = result ? 1 : 0;
                 }
                 catch
                 {
